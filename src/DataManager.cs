@@ -1,0 +1,20 @@
+namespace TheTraverse
+{
+	using Indiefreaks.Xna.Core;
+	using TheTraverse.Entities;
+	using Indiefreaks.Xna.Logging;
+
+    /// <summary>
+    /// Holds StarshipData entries and takes a manifest file name.
+    /// </summary>
+    internal class DataManager
+    {
+		private StarshipData[] starships;
+		
+		public DataManager(string manifestFile)
+		{
+		}
+	}
+
+
+}
