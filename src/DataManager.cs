@@ -2,7 +2,6 @@ namespace TheTraverse
 {
 	using Indiefreaks.Xna.Core;
 	using TheTraverse.Entities;
-	using Indiefreaks.Xna.Logging;
 
     /// <summary>
     /// Holds StarshipData entries and takes a manifest file name.

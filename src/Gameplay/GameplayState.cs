@@ -7,7 +7,6 @@ using Indiefreaks.Xna.Physics;
 using Indiefreaks.Xna.Physics.Entities;
 using Indiefreaks.Xna.Sessions;
 using Indiefreaks.Xna.Input;
-using Indiefreaks.Xna.Rendering.PostProcess;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -15,10 +14,7 @@ using Microsoft.Xna.Framework.Media;
 using BEPUphysics;
 using BEPUphysics.Entities;
 using BEPUphysics.CollisionShapes.ConvexShapes;
-using BEPUphysics.CollisionRuleManagement;
-using BEPUphysics.EntityStateManagement;
 using BEPUphysics.CollisionShapes;
-using BEPUphysics.Materials;
 
 using TheTraverse.GameComponents;
 using TheTraverse.Entities;
