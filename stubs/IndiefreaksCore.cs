@@ -20,7 +20,7 @@ namespace Indiefreaks.Xna.Core
     /// </summary>
     public class Application : Game
     {
-        private GameState current, pending;
+        private GameState pending;
         private bool drawn;
         private SpriteBatch spriteBatch;
         private Texture2D blank;
@@ -43,6 +43,7 @@ namespace Indiefreaks.Xna.Core
         public static Application Instance { get; private set; }
 
         public InputManager Input { get; } = new InputManager();
+        internal GameState CurrentState { get; private set; }
         public SystemPreferences SunBurnSystemPreferences { get; } = new SystemPreferences();
 
         protected override void Initialize()
@@ -91,7 +92,7 @@ namespace Indiefreaks.Xna.Core
         /// </summary>
         internal void Show(GameState state)
         {
-            current = state;
+            CurrentState = state;
             drawn = false;
             Fade(Color.Transparent, 0f, 0f, 0f);
         }
@@ -129,7 +130,7 @@ namespace Indiefreaks.Xna.Core
                 pending = null;
                 state.LoadState();
             }
-            current?.Update(gameTime);
+            CurrentState?.Update(gameTime);
             fadeElapsed += (float)gameTime.ElapsedGameTime.TotalSeconds;
             base.Update(gameTime);
         }
@@ -137,7 +138,7 @@ namespace Indiefreaks.Xna.Core
         protected override void Draw(GameTime gameTime)
         {
             GraphicsDevice.Clear(Color.Black);
-            current?.Draw(gameTime);
+            CurrentState?.Draw(gameTime);
 
             spriteBatch.Begin();
             SunBurn.GetManager<GuiManager>(false)?.Draw(spriteBatch);

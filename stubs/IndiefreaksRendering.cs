@@ -87,6 +87,7 @@ namespace Indiefreaks.Xna.Rendering
         public SunBurnSplashScreen(GameState gameState, bool isVisible) : base(gameState)
         {
             IsVisible = isVisible;
+            SplashScreen.DisplayComplete = false;
         }
 
         public override void Draw(GameTime gameTime)
@@ -205,7 +206,7 @@ namespace Indiefreaks.Xna.Rendering.Gui
 
     public class GuiManager : IGuiManager, IManager
     {
-        private readonly List<Screen> screens = new List<Screen>();
+        internal readonly List<Screen> Screens = new List<Screen>();
 
         public GuiManager(SunBurnRoot sunBurn)
         {
@@ -213,35 +214,35 @@ namespace Indiefreaks.Xna.Rendering.Gui
 
         public void AddScreen(Screen screen)
         {
-            screens.Add(screen);
+            Screens.Add(screen);
         }
 
         public void Clear()
         {
-            screens.Clear();
+            Screens.Clear();
         }
 
         public void Update(GameTime gameTime)
         {
-            foreach (var screen in screens.ToArray())
+            foreach (var screen in Screens.ToArray())
                 screen.Update();
         }
 
         internal void Draw(SpriteBatch spriteBatch)
         {
-            foreach (var screen in screens)
+            foreach (var screen in Screens)
                 if (screen.IsVisible)
                     screen.Draw(spriteBatch);
         }
     }
 
     /// <summary>
-    /// A screen of controls. One that takes input, once focused, passes its player's left clicks to
+    /// A screen of Controls. One that takes input, once focused, passes its player's left clicks to
     /// the buttons under the mouse.
     /// </summary>
     public class Screen
     {
-        private readonly List<Control> controls = new List<Control>();
+        internal readonly List<Control> Controls = new List<Control>();
         private readonly bool takesInput;
         private readonly PlayerInput input;
         private bool focused, wasPressed;
@@ -257,7 +258,7 @@ namespace Indiefreaks.Xna.Rendering.Gui
 
         public void Add(Control control)
         {
-            controls.Add(control);
+            Controls.Add(control);
         }
 
         public void SetFocus()
@@ -272,7 +273,7 @@ namespace Indiefreaks.Xna.Rendering.Gui
             MouseState mouse = input.KeyboardMouseState.MouseState;
             bool pressed = mouse.LeftButton == ButtonState.Pressed;
             if (pressed && !wasPressed && IsVisible)
-                foreach (var control in controls.ToArray())
+                foreach (var control in Controls.ToArray())
                     if (control is Button button && new Rectangle(button.X, button.Y, button.Width, button.Height).Contains(mouse.X, mouse.Y))
                         button.Click();
             wasPressed = pressed;
@@ -280,7 +281,7 @@ namespace Indiefreaks.Xna.Rendering.Gui
 
         internal void Draw(SpriteBatch spriteBatch)
         {
-            foreach (var control in controls)
+            foreach (var control in Controls)
                 control.Draw(spriteBatch);
         }
     }
