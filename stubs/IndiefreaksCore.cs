@@ -143,7 +143,8 @@ namespace Indiefreaks.Xna.Core
             spriteBatch.Begin();
             SunBurn.GetManager<GuiManager>(false)?.Draw(spriteBatch);
             float fade = fadeSeconds > 0f ? MathHelper.Lerp(fadeFrom, fadeTo, Math.Min(fadeElapsed / fadeSeconds, 1f)) : fadeTo;
-            spriteBatch.Draw(blank, GraphicsDevice.Viewport.Bounds, fadeColor * fade);
+            if (fade > 0f)
+                spriteBatch.Draw(blank, GraphicsDevice.Viewport.Bounds, fadeColor * fade);
             spriteBatch.End();
 
             drawn = true;
