@@ -31,7 +31,7 @@ namespace TheTraverse.Tests
         [Fact]
         public void HoldingWThrottlesUpAndTheSpeedSettlesAtMaxThrustOverDrag()
         {
-            using var game = GameRun.InFlight();
+            var game = GameRun.InFlight();
             Assert.Equal(0f, Speed(game));
 
             game.Held = new[] { Keys.W };
@@ -50,7 +50,7 @@ namespace TheTraverse.Tests
         [Fact]
         public void ARudderTurnsTheShipAndBanksItIntoTheTurnOnlyAboveATenthOfThrottle()
         {
-            using var game = GameRun.InFlight();
+            var game = GameRun.InFlight();
             game.Ship.Throttle = 0.05f;
             game.Held = new[] { Keys.A };
             game.Play(1f);
@@ -71,7 +71,7 @@ namespace TheTraverse.Tests
         [Fact]
         public void KeyTwoSwitchesToTheInterceptorWhoseSpeedSettlesHigher()
         {
-            using var game = GameRun.InFlight();
+            var game = GameRun.InFlight();
 
             game.Held = new[] { Keys.W, Keys.D2 };
             game.Play(8f);
@@ -83,17 +83,17 @@ namespace TheTraverse.Tests
         [Fact]
         public void EscapeEndsTheGame()
         {
-            using var game = GameRun.InFlight();
+            var game = GameRun.InFlight();
 
             game.Press(Keys.Escape);
 
-            Assert.True(game.Exiting);
+            Assert.True(game.ExitRequested);
         }
 
         [Fact]
         public void ThrottleAndRudderClampAndTheTurnRatePeaksAtThreeQuarterThrottle()
         {
-            using var game = GameRun.InFlight();
+            var game = GameRun.InFlight();
             Starship ship = game.Ship;
 
             ship.Throttle = 2f;
@@ -115,7 +115,7 @@ namespace TheTraverse.Tests
         [Fact]
         public void ATrailGrowsASegmentPerEmissionAndIsTrimmedByItsLifetime()
         {
-            using var game = GameRun.AtMainMenu();
+            var game = GameRun.AtMainMenu();
             var emitter = new SceneObject();
             var trail = new EngineTrail(emitter, Vector3.Zero, Color.White, 1f, 1f, 32);
             FieldInfo segments = typeof(EngineTrail).GetField("segments", BindingFlags.NonPublic | BindingFlags.Instance);

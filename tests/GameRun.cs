@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Indiefreaks.Xna.Core;
@@ -18,11 +19,14 @@ namespace TheTraverse.Tests
 {
     /// <summary>
     /// Starts the game as Boot does, then plays it as a player would, one frame at a time on fixed
-    /// game time: the keys held and the mouse are what the game reads each frame.
+    /// game time: the keys held and the mouse are what the game reads each frame. A run is neither
+    /// disposed nor finalized (SDL's shutdown can hang under software GL, and from the finalizer
+    /// thread it crashes): each lives until the test process ends.
     /// </summary>
     internal sealed class GameRun : TraverseApplication
     {
         private static readonly TimeSpan frame = TimeSpan.FromTicks(TimeSpan.TicksPerSecond / 60);
+        private static readonly List<GameRun> runs = new List<GameRun>();
         private GameTime time = new GameTime();
 
         public Keys[] Held = new Keys[0];
@@ -33,6 +37,7 @@ namespace TheTraverse.Tests
             PlayerInput.ReadKeyboard = () => new KeyboardState(Held);
             PlayerInput.ReadMouse = () => Mouse;
             RunOneFrame();
+            runs.Add(this);
         }
 
         public GameState State
@@ -126,7 +131,7 @@ namespace TheTraverse.Tests
         /// <summary>
         /// Whether the game has called Exit: MonoGame then ends its loop, and Run returns.
         /// </summary>
-        public bool Exiting
+        public bool ExitRequested
         {
             get { return (bool)typeof(Game).GetField("_shouldExit", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this); }
         }

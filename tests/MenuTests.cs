@@ -18,7 +18,7 @@ namespace TheTraverse.Tests
         [Fact]
         public void StartShowsTheSplashThenTheMainMenuWithItsTitleCentred()
         {
-            using var game = new GameRun();
+            var game = new GameRun();
             Assert.IsType<IntroGameState>(game.State);
 
             game.PlayUntil(() => game.State is MainMenuState);
@@ -35,7 +35,7 @@ namespace TheTraverse.Tests
         [Fact]
         public void EnterLogsInPlayerOneThenTheTitleRisesAndTheButtonsSlideIn()
         {
-            using var game = GameRun.AtMainMenu();
+            var game = GameRun.AtMainMenu();
             Color prompt = game.Label("-Press Start-").TextColor;
 
             game.Press(Keys.Enter);
@@ -52,18 +52,18 @@ namespace TheTraverse.Tests
         [Fact]
         public void ExitEndsTheGame()
         {
-            using var game = GameRun.AtMenuButtons();
-            Assert.False(game.Exiting);
+            var game = GameRun.AtMenuButtons();
+            Assert.False(game.ExitRequested);
 
             game.Click("Exit");
 
-            Assert.True(game.Exiting);
+            Assert.True(game.ExitRequested);
         }
 
         [Fact]
         public void PlayStartsASessionFadesOutThenLoadsTheFlightBehindTheLoadingScreen()
         {
-            using var game = GameRun.AtMenuButtons();
+            var game = GameRun.AtMenuButtons();
 
             game.Click("Play");
 

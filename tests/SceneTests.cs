@@ -18,7 +18,7 @@ namespace TheTraverse.Tests
         [Fact]
         public void AnAxisRotationOfHalfATurnASecondTurnsASubmittedObjectsMeshesHalfATurnInASecond()
         {
-            using var game = GameRun.AtMainMenu();
+            var game = GameRun.AtMainMenu();
             var spinner = new SceneObject(game.Content.Load<Model>("Meshes/Starships/testship"), "Spinner") { UpdateType = UpdateType.Automatic };
             spinner.AddComponent(new AxisRotation { RotationSpeed = 0.5f });
             Application.SunBurn.ObjectManager.Submit(spinner);
