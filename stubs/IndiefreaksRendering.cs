@@ -55,8 +55,8 @@ namespace Indiefreaks.Xna.Rendering
 
             SceneState sceneState = Application.SunBurn.GetManager<ICameraManager>(true).ActiveCamera.SceneState;
             sceneState.GameTime = gameTime;
-            List<SceneObject> objects = Application.SunBurn.ObjectManager.Objects;
-            foreach (var sceneObject in objects.ToArray())
+            SceneObject[] objects = Application.SunBurn.ObjectManager.Objects.ToArray();
+            foreach (var sceneObject in objects)
             {
                 if (sceneObject.Visibility == ObjectVisibility.None)
                     continue;
@@ -72,7 +72,7 @@ namespace Indiefreaks.Xna.Rendering
                     renderable.Mesh.Draw();
                 }
             }
-            foreach (var sceneObject in objects.ToArray())
+            foreach (var sceneObject in objects)
                 sceneObject.RenderCustomPass(sceneState);
         }
     }

@@ -108,7 +108,7 @@ namespace TheTraverse.Tests
 
         public Label Label(string text)
         {
-            return Controls<Label>().Single(label => label.Text == text);
+            return Labels().Single(label => label.Text == text);
         }
 
         public Button Button(string text)
