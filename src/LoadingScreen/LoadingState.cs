@@ -39,8 +39,8 @@ namespace TheTraverse.LoadingScreen
 		public override void Draw(GameTime gameTime)
 		{
 			// One full turn per second, wrapped to stay within 0..2π.
-			this.swirlRotation += (float)(Math.PI * 2 * gameTime.ElapsedGameTime.TotalSeconds);
-			if (this.swirlRotation > Math.PI * 2)
+			this.swirlRotation += MathHelper.TwoPi * (float)gameTime.ElapsedGameTime.TotalSeconds;
+			if (this.swirlRotation > MathHelper.TwoPi)
 				this.swirlRotation -= MathHelper.TwoPi;
 
 			this.Application.GraphicsDevice.Clear(Color.Black);
