@@ -1,6 +1,7 @@
 using System;
 
 using Indiefreaks.Xna.Core;
+using Indiefreaks.Xna.Rendering.Camera;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
@@ -29,7 +30,7 @@ namespace TheTraverse.Entities
             
             // A new point is emitted every interval seconds, e.g. lifetime 2 with 20 segments
             // gives one every 0.1 s.
-            interval = Lifetime / (float)Segments;
+            interval = Lifetime / Segments;
             maxSegments = Segments;
             tapered = Tapered;
             
@@ -47,7 +48,7 @@ namespace TheTraverse.Entities
             effect.VertexColorEnabled = true;
             effect.TextureEnabled = false;
 
-            depthstate = new Microsoft.Xna.Framework.Graphics.DepthStencilState();
+            depthstate = new DepthStencilState();
             depthstate.DepthBufferEnable = false;
         }
 
@@ -94,7 +95,7 @@ namespace TheTraverse.Entities
 
             // Transforming the origin by ViewToWorld yields the camera's world position, not a
             // direction.
-            Vector3 camDir = Vector3.Transform(Vector3.Zero, Application.SunBurn.GetManager<Indiefreaks.Xna.Rendering.Camera.ICameraManager>(true).ActiveCamera.SceneState.ViewToWorld);
+            Vector3 camDir = Vector3.Transform(Vector3.Zero, Application.SunBurn.GetManager<ICameraManager>(true).ActiveCamera.SceneState.ViewToWorld);
 
             int vert, prim;
             vert = prim = 0;
@@ -161,8 +162,8 @@ namespace TheTraverse.Entities
             Application.Graphics.GraphicsDevice.BlendState = BlendState.Additive;
             Application.Graphics.GraphicsDevice.DepthStencilState = depthstate;
 
-            effect.View = Application.SunBurn.GetManager<Indiefreaks.Xna.Rendering.Camera.ICameraManager>(true).ActiveCamera.SceneState.View;
-            effect.Projection = Application.SunBurn.GetManager<Indiefreaks.Xna.Rendering.Camera.ICameraManager>(true).ActiveCamera.SceneState.Projection;
+            effect.View = Application.SunBurn.GetManager<ICameraManager>(true).ActiveCamera.SceneState.View;
+            effect.Projection = Application.SunBurn.GetManager<ICameraManager>(true).ActiveCamera.SceneState.Projection;
 
             foreach (EffectPass pass in effect.CurrentTechnique.Passes)
             {
