@@ -93,9 +93,8 @@ namespace TheTraverse.Entities
                 return;
             }
 
-            // Transforming the origin by ViewToWorld yields the camera's world position, not a
-            // direction.
-            Vector3 camDir = Vector3.Transform(Vector3.Zero, Application.SunBurn.GetManager<ICameraManager>(true).ActiveCamera.SceneState.ViewToWorld);
+            // Transforming the origin by ViewToWorld yields the camera's world position.
+            Vector3 cameraPosition = Vector3.Transform(Vector3.Zero, Application.SunBurn.GetManager<ICameraManager>(true).ActiveCamera.SceneState.ViewToWorld);
 
             int vert, prim;
             vert = prim = 0;
@@ -123,11 +122,11 @@ namespace TheTraverse.Entities
                 else
                     direction = p.next.position - p.prev.position;
 
-                Vector3 left = camDir - p.position;
+                Vector3 toCamera = cameraPosition - p.position;
 
                 // Crossing trail direction with the point-to-camera vector gives a sideways offset
                 // that keeps the ribbon facing the camera.
-                Vector3 normal = Vector3.Cross(direction, left);
+                Vector3 normal = Vector3.Cross(direction, toCamera);
                 normal.Normalize();
 
                 if (tapered)
