@@ -236,13 +236,13 @@ namespace TheTraverse.Entities
         /// Loads from the passed manager, so textures reload after a content reset, using the
         /// current Name.
         /// </summary>
-        public void LoadContent(Indiefreaks.Xna.Core.IContentCatalogue catalogue, Microsoft.Xna.Framework.Content.ContentManager manager)
+        public void LoadContent(IContentCatalogue catalogue, Microsoft.Xna.Framework.Content.ContentManager manager)
         {
             // Callback for if the application is reloaded.
             UpdateTextures(manager);
         }
 
-        public void UnloadContent(Indiefreaks.Xna.Core.IContentCatalogue catalogue)
+        public void UnloadContent(IContentCatalogue catalogue)
         {
         }
 

@@ -96,8 +96,8 @@ namespace TheTraverse.Gameplay
             playerCamera = new ChaseFreeCamera3D(Application.GraphicsDevice.Viewport.AspectRatio, 1f, 0.01f, 10000f);
             playerCamera.TargetEntity = playerShip;
             // Camera rests 5 up and 15 behind the ship and looks at a point 100 ahead of it.
-            playerCamera.DesiredPositionOffset = new Microsoft.Xna.Framework.Vector3(0f, 5f, 15f);
-            playerCamera.TargetPositionOffset = new Microsoft.Xna.Framework.Vector3(0f, 0f, -100f);
+            playerCamera.DesiredPositionOffset = new Vector3(0f, 5f, 15f);
+            playerCamera.TargetPositionOffset = new Vector3(0f, 0f, -100f);
             playerCamera.Mass = 100f;
             playerCamera.Stiffness = 2400f;
             playerCamera.Damping = 1000f;

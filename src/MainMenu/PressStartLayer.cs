@@ -30,7 +30,7 @@ namespace TheTraverse.MainMenu
             startScreen.Add(startLabel);
             startScreen.Add(titleLabel);
 
-            state.LoadingCompleted += new EventHandler(OnLoadingCompleted);
+            state.LoadingCompleted += OnLoadingCompleted;
         }
 
         private void OnLoadingCompleted(object sender, EventArgs e)
