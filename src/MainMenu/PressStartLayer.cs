@@ -72,9 +72,8 @@ namespace TheTraverse.MainMenu
                 if (colorAmount >= 1f)
                 {
                     colorDir = false;
-                    // Equivalent to setting colorAmount to 1; the overshoot is dropped here,
-                    // unlike the lower bound.
-                    colorAmount -= colorAmount - 1f;
+                    // The overshoot is dropped here, unlike at the lower bound.
+                    colorAmount = 1f;
                 }
             }
             else
